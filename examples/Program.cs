@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
+using Beaker.FileSystem;
+using Beaker.FileSystem.InMemory;
 using Beaker.Injection;
 using Beaker.Specs;
 
@@ -13,9 +16,31 @@ namespace Beaker.Examples
     {
         public static void Main()
         {
+            FileSystemExample();
             InjectionExample();
             SpecsExample();
         }
+
+        #region 001 Beaker.FileSystem.InMemory
+
+        private static void FileSystemExample()
+        {
+            var root = new InMemoryFolder(null, "r");
+            var a = new InMemoryFolder(root, "a");
+            var b = new InMemoryFolder(a, "b");
+            PrintEntry(root, root.GetMetadata());
+            PrintEntry(a, a.GetMetadata());
+            PrintEntry(b, b.GetMetadataAsync(CancellationToken.None).Result);
+        }
+
+        private static void PrintEntry(IFileSystemEntry entry, IFileSystemEntryMetadata metadata)
+        {
+            Console.WriteLine("F1/F2 {0}: parent {1}, created {2:O}, written {3:O}, read-only {4}, hidden {5}",
+                entry, entry.ParentFolder == null ? "(root)" : entry.ParentFolder.Name,
+                metadata.CreationTime, metadata.LastWriteTime, metadata.IsReadOnly, metadata.IsHidden);
+        }
+
+        #endregion
 
         #region 002 Beaker.Injection
 
