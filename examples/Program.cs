@@ -1,11 +1,22 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 using Beaker.FileSystem;
 using Beaker.FileSystem.InMemory;
 using Beaker.Injection;
 using Beaker.Specs;
+
+using CodeAnalysis.ExtendedRuleSet;
+using Microsoft.VisualStudio.CodeAnalysis.Phoenix.Extensibility;
+using Phx;
+using Phx.Common;
+using Phx.Graphs;
+using Phx.IR;
+using Phx.Symbols;
+using Phx.Types;
+using Type = System.Type;
 
 namespace Beaker.Examples
 {
@@ -19,6 +30,7 @@ namespace Beaker.Examples
             FileSystemExample();
             InjectionExample();
             SpecsExample();
+            RuleExample();
         }
 
         #region 001 Beaker.FileSystem.InMemory
@@ -113,6 +125,68 @@ namespace Beaker.Examples
             var some = new Some();
             Console.WriteLine("S6 some: {0:d}, {1}, {2}, {3}, {4}, {5} chars", some.Date(), some.Time(), some.Byte(),
                 some.Int32(1, 10), some.Enum(DayOfWeek.Sunday), some.String(4, 8).Length);
+        }
+
+        #endregion
+
+        #region 004 CodeAnalysis.ExtendedRuleSet
+
+        private static readonly AggregateType Sample = new AggregateType("Examples.Sample", null, true);
+        private static readonly AggregateType Int32Type = new AggregateType("System.Int32", null, true);
+        private static readonly PointerType StringPointer = new PointerType(new AggregateType("System.String", null, true));
+
+        /// <summary>
+        /// The IR of a public static method Sample.name(string text) whose entry block is returned.
+        /// </summary>
+        private static FunctionUnit NewTextMethod(string name, out BasicBlock entry)
+        {
+            var unit = new FunctionUnit(new FunctionSymbol(Sample, name, Access.Public, false, Int32Type, new ParameterSymbol("text", StringPointer)));
+            entry = unit.FlowGraph.BasicBlocks.First();
+            return unit;
+        }
+
+        /// <summary>
+        /// Appends "length = value.Length; return length;" at the line.
+        /// </summary>
+        private static void AppendReturnLength(BasicBlock block, uint line, Operand value)
+        {
+            block.Append(line, 20, new Instruction(Opcode.Assign, new VariableOperand(new LocalVariableSymbol("length"), Int32Type),
+                new MemoryOperand(value, Int32Type)));
+            block.Append(line, 13, new Instruction(Opcode.ExitFunction, null));
+        }
+
+        private static void RuleExample()
+        {
+            // int Unchecked(string text) { return text.Length; }
+            BasicBlock entry;
+            FunctionUnit unchecked_ = NewTextMethod("Unchecked", out entry);
+            AppendReturnLength(entry, 3, unchecked_.Parameter(0).Use());
+
+            // int Checked(string text) { Contract.Requires<ArgumentNullException>(text != null); return text.Length; }
+            // as rewritten by Code Contracts, with the runtime's generic Requires it adds to the assembly.
+            var requires = new FunctionSymbol(new AggregateType("System.Diagnostics.Contracts.__ContractsRuntime", null, false), "Requires",
+                Access.Internal, false, new Phx.Types.Type("void"), new ParameterSymbol("condition", new AggregateType("System.Boolean", null, true)));
+            var requiresUnit = new FunctionUnit(requires);
+            requiresUnit.FlowGraph.BasicBlocks.First().Append(0, 0, new Instruction(Opcode.ExitFunction, null));
+            var requiresArgumentNull = requires.Instantiate(new PointerType(new AggregateType("System.ArgumentNullException", null, true)));
+            FunctionUnit checked_ = NewTextMethod("Checked", out entry);
+            var condition = new VariableOperand(new LocalVariableSymbol("condition"), Phx.Types.Type.ConditionCode);
+            entry.Append(8, 13, new CompareInstruction("NE", condition, checked_.Parameter(0).Use(), new ImmediateOperand(0, Phx.Types.Type.NullPointer)));
+            entry.Append(8, 13, new CallInstruction(requiresArgumentNull, true, null, condition.Use()));
+            BasicBlock afterRequires = checked_.FlowGraph.AddBlock();
+            entry.Successors.Add(afterRequires);
+            AppendReturnLength(afterRequires, 9, checked_.Parameter(0).Use());
+
+            // int Copied(string text) { string copy = text; return copy.Length; }
+            FunctionUnit copied = NewTextMethod("Copied", out entry);
+            var copy = new VariableOperand(new LocalVariableSymbol("copy"), StringPointer);
+            entry.Append(14, 13, new Instruction(Opcode.Assign, copy, copied.Parameter(0).Use()));
+            AppendReturnLength(entry, 15, copy.Use());
+
+            foreach (ViolationMessage warning in RuleRunner.Run(typeof(ExtendedRulesCategory).Assembly, unchecked_, requiresUnit, checked_, copied))
+            {
+                Console.WriteLine("R1 {0} line {1}: {2} (MessageId {3})", warning.RuleId, warning.LineNumber, warning.Text, warning.MessageId);
+            }
         }
 
         #endregion
