@@ -159,8 +159,8 @@ namespace Beaker.Examples
         {
             // int Unchecked(string text) { return text.Length; }
             BasicBlock entry;
-            FunctionUnit unchecked_ = NewTextMethod("Unchecked", out entry);
-            AppendReturnLength(entry, 3, unchecked_.Parameter(0).Use());
+            FunctionUnit uncheckedMethod = NewTextMethod("Unchecked", out entry);
+            AppendReturnLength(entry, 3, uncheckedMethod.Parameter(0).Use());
 
             // int Checked(string text) { Contract.Requires<ArgumentNullException>(text != null); return text.Length; }
             // as rewritten by Code Contracts, with the runtime's generic Requires it adds to the assembly.
@@ -169,21 +169,21 @@ namespace Beaker.Examples
             var requiresUnit = new FunctionUnit(requires);
             requiresUnit.FlowGraph.BasicBlocks.First().Append(0, 0, new Instruction(Opcode.ExitFunction, null));
             var requiresArgumentNull = requires.Instantiate(new PointerType(new AggregateType("System.ArgumentNullException", null, true)));
-            FunctionUnit checked_ = NewTextMethod("Checked", out entry);
+            FunctionUnit checkedMethod = NewTextMethod("Checked", out entry);
             var condition = new VariableOperand(new LocalVariableSymbol("condition"), Phx.Types.Type.ConditionCode);
-            entry.Append(8, 13, new CompareInstruction("NE", condition, checked_.Parameter(0).Use(), new ImmediateOperand(0, Phx.Types.Type.NullPointer)));
+            entry.Append(8, 13, new CompareInstruction("NE", condition, checkedMethod.Parameter(0).Use(), new ImmediateOperand(0, Phx.Types.Type.NullPointer)));
             entry.Append(8, 13, new CallInstruction(requiresArgumentNull, true, null, condition.Use()));
-            BasicBlock afterRequires = checked_.FlowGraph.AddBlock();
+            BasicBlock afterRequires = checkedMethod.FlowGraph.AddBlock();
             entry.Successors.Add(afterRequires);
-            AppendReturnLength(afterRequires, 9, checked_.Parameter(0).Use());
+            AppendReturnLength(afterRequires, 9, checkedMethod.Parameter(0).Use());
 
             // int Copied(string text) { string copy = text; return copy.Length; }
-            FunctionUnit copied = NewTextMethod("Copied", out entry);
+            FunctionUnit copiedMethod = NewTextMethod("Copied", out entry);
             var copy = new VariableOperand(new LocalVariableSymbol("copy"), StringPointer);
-            entry.Append(14, 13, new Instruction(Opcode.Assign, copy, copied.Parameter(0).Use()));
+            entry.Append(14, 13, new Instruction(Opcode.Assign, copy, copiedMethod.Parameter(0).Use()));
             AppendReturnLength(entry, 15, copy.Use());
 
-            foreach (ViolationMessage warning in RuleRunner.Run(typeof(ExtendedRulesCategory).Assembly, unchecked_, requiresUnit, checked_, copied))
+            foreach (ViolationMessage warning in RuleRunner.Run(typeof(ExtendedRulesCategory).Assembly, uncheckedMethod, requiresUnit, checkedMethod, copiedMethod))
             {
                 Console.WriteLine("R1 {0} line {1}: {2} (MessageId {3})", warning.RuleId, warning.LineNumber, warning.Text, warning.MessageId);
             }
