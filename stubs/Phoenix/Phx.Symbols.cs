@@ -48,8 +48,7 @@ namespace Phx.Symbols
     {
         Public,
         Protected,
-        Internal,
-        Private
+        Internal
     }
 
     /// <summary>
