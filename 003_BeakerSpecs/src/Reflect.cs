@@ -19,8 +19,7 @@ namespace Beaker.Specs
             Contract.Requires<ArgumentException>(((MemberExpression)propertyLambda.Body).Member is PropertyInfo,
                                                  "Expression must be property");
 
-            string propertyName = GetPropertyInfo(propertyLambda).Name;
-            return propertyName;
+            return GetPropertyInfo(propertyLambda).Name;
         }
 
         [Pure]
@@ -34,8 +33,7 @@ namespace Beaker.Specs
 
             // Returns the member as resolved in the expression, which may be declared on a base
             // type of TSource.
-            var result = (PropertyInfo) ((MemberExpression) propertyLambda.Body).Member;
-            return result;
+            return (PropertyInfo) ((MemberExpression) propertyLambda.Body).Member;
         }
     }
 }

@@ -532,7 +532,7 @@ namespace CodeAnalysis.ExtendedRuleSet
                 {
                     // SourceOperand2 is taken as the string argument of these static calls;
                     // SourceOperand1 is assumed to hold the function operand.
-                    operand = (callInstruction.SourceOperand2).AsVariableOperand;
+                    operand = callInstruction.SourceOperand2.AsVariableOperand;
                     return true;
                 }
             }
@@ -713,8 +713,7 @@ namespace CodeAnalysis.ExtendedRuleSet
                     return lineNumberDiff;
                 }
 
-                var columnNumberDiff = left.GetColumnNumber() - right.GetColumnNumber();
-                return columnNumberDiff;
+                return left.GetColumnNumber() - right.GetColumnNumber();
             }
 
             public int CompareTo(ViolationLocation other)
