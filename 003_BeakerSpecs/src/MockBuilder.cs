@@ -10,9 +10,9 @@ namespace Beaker.Specs
 	{
 		public MockBuilder()
 		{
-            // Runs for every derived builder, so constructing one for a class type throws before
-            // any mock is made.
-            Contract.Requires<ArgumentException>(typeof(TMocked).IsInterface, "The mocked type should be an interface.");
+			// Runs for every derived builder, so constructing one for a class type throws before
+			// any mock is made.
+			Contract.Requires<ArgumentException>(typeof(TMocked).IsInterface, "The mocked type should be an interface.");
 		}
 
 		public override TMocked Build()
