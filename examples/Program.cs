@@ -33,7 +33,7 @@ namespace Beaker.Examples
             RuleExample();
         }
 
-        #region 001 Beaker.FileSystem.InMemory
+        #region Beaker.FileSystem.InMemory
 
         private static void FileSystemExample()
         {
@@ -47,14 +47,14 @@ namespace Beaker.Examples
 
         private static void PrintEntry(IFileSystemEntry entry, IFileSystemEntryMetadata metadata)
         {
-            Console.WriteLine("F1/F2 {0}: parent {1}, created {2:O}, written {3:O}, read-only {4}, hidden {5}",
+            Console.WriteLine("{0}: parent {1}, created {2:O}, written {3:O}, read-only {4}, hidden {5}",
                 entry, entry.ParentFolder == null ? "(root)" : entry.ParentFolder.Name,
                 metadata.CreationTime, metadata.LastWriteTime, metadata.IsReadOnly, metadata.IsHidden);
         }
 
         #endregion
 
-        #region 002 Beaker.Injection
+        #region Beaker.Injection
 
         /// <summary>
         /// The query container a DI back-end adapter would hand in: it creates a new instance of
@@ -88,12 +88,12 @@ namespace Beaker.Examples
             var factory = new Factory<List<string>>(new NewInstanceContainer());
             var first = factory.Create();
             var second = factory.Create();
-            Console.WriteLine("I1 Factory.Create twice: {0}, same instance: {1}", first.GetType().Name, ReferenceEquals(first, second));
+            Console.WriteLine("Factory.Create twice: {0}, same instance: {1}", first.GetType().Name, ReferenceEquals(first, second));
         }
 
         #endregion
 
-        #region 003 Beaker.Specs
+        #region Beaker.Specs
 
         public interface IGreeter
         {
@@ -114,22 +114,22 @@ namespace Beaker.Examples
         {
             IBuilder builder = new GreeterBuilder();
             var greeter = (IGreeter)builder.Build();
-            Console.WriteLine("S2/S3 built mock greets: {0}", greeter.Greet("Ann"));
+            Console.WriteLine("Built mock greets: {0}", greeter.Greet("Ann"));
 
             var count = 0;
             var factory = new FactoryMockBuilder<List<int>>().WithCreateInstance(() => new List<int> { ++count }).Build();
-            Console.WriteLine("S4 mocked factory: {0}, {1}; fixed: {2}", factory.Create()[0], factory.Create()[0], greeter.AsMockFactory().Create() == greeter);
+            Console.WriteLine("Mocked factory: {0}, {1}; fixed: {2}", factory.Create()[0], factory.Create()[0], greeter.AsMockFactory().Create() == greeter);
 
-            Console.WriteLine("S5 property name: {0}", Reflect.GetPropertyName((IGreeter g) => g.Title));
+            Console.WriteLine("Property name: {0}", Reflect.GetPropertyName((IGreeter g) => g.Title));
 
             var some = new Some();
-            Console.WriteLine("S6 some: {0:d}, {1}, {2}, {3}, {4}, {5} chars", some.Date(), some.Time(), some.Byte(),
+            Console.WriteLine("Some: {0:d}, {1}, {2}, {3}, {4}, {5} chars", some.Date(), some.Time(), some.Byte(),
                 some.Int32(1, 10), some.Enum(DayOfWeek.Sunday), some.String(4, 8).Length);
         }
 
         #endregion
 
-        #region 004 CodeAnalysis.ExtendedRuleSet
+        #region CodeAnalysis.ExtendedRuleSet
 
         private static readonly AggregateType Sample = new AggregateType("Examples.Sample", null, true);
         private static readonly AggregateType Int32Type = new AggregateType("System.Int32", null, true);
@@ -185,7 +185,7 @@ namespace Beaker.Examples
 
             foreach (ViolationMessage warning in RuleRunner.Run(typeof(ExtendedRulesCategory).Assembly, uncheckedMethod, requiresUnit, checkedMethod, copiedMethod))
             {
-                Console.WriteLine("R1 {0} line {1}: {2} (MessageId {3})", warning.RuleId, warning.LineNumber, warning.Text, warning.MessageId);
+                Console.WriteLine("{0} line {1}: {2} (MessageId {3})", warning.RuleId, warning.LineNumber, warning.Text, warning.MessageId);
             }
         }
 
